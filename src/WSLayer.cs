@@ -127,7 +127,7 @@ namespace DormeVan.WinIntroduce
 		
 		#region GetWebServiceReference
 
-        private static ServiceWse GetWebServiceReference()
+        internal static ServiceWse GetWebServiceReference()
         {
             // The parameterless overload authenticates with the session guid held by the main
             // form, not with a username and password.
