@@ -29,11 +29,6 @@ namespace Infragistics.Win
 			get { return TextVAlign.ToString(); }
 			set { TextVAlign = (VAlign)Enum.Parse(typeof(VAlign), value); }
 		}
-
-		internal static ContentAlignment Align(HAlign h, VAlign v)
-		{
-			return (ContentAlignment)((1 << (int)h) << (4 * (int)v));
-		}
 	}
 }
 
@@ -52,7 +47,8 @@ namespace Infragistics.Win.Misc
 			{
 				appearance = value;
 				Image = value.Image as Image;
-				ImageAlign = Appearance.Align(value.ImageHAlign, value.ImageVAlign);
+				// ContentAlignment has a bit a cell: three a row, rows four bits apart.
+				ImageAlign = (ContentAlignment)((1 << (int)value.ImageHAlign) << (4 * (int)value.ImageVAlign));
 				TextImageRelation = TextImageRelation.ImageBeforeText;
 			}
 		}
@@ -60,18 +56,14 @@ namespace Infragistics.Win.Misc
 
 	public class UltraLabel : Label
 	{
-		private Appearance appearance;
+		public Appearance Appearance { get; set; }
 
-		public Appearance Appearance
+		/// <summary>Draws the text clipped to the label, where Mono's Label leaves out a line that doesn't fit.</summary>
+		protected override void OnPaint(PaintEventArgs e)
 		{
-			get { return appearance; }
-			set
-			{
-				appearance = value;
-				Image = value.Image as Image;
-				ImageAlign = Appearance.Align(value.ImageHAlign, value.ImageVAlign);
-				TextAlign = Appearance.Align(HAlign.Left, value.TextVAlign);
-			}
+			VAlign align = Appearance == null ? VAlign.Top : Appearance.TextVAlign;
+			TextRenderer.DrawText(e.Graphics, Text, Font, ClientRectangle, ForeColor, align == VAlign.Middle
+				? TextFormatFlags.VerticalCenter : align == VAlign.Bottom ? TextFormatFlags.Bottom : TextFormatFlags.Top);
 		}
 	}
 }
