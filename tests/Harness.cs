@@ -100,9 +100,18 @@ namespace DormeVan.WinIntroduce.Tests
 
 		private static void Answer(object state)
 		{
+			List<Form> open;
+			try
+			{
+				open = Application.OpenForms.Cast<Form>().ToList();
+			}
+			catch (InvalidOperationException)
+			{
+				return; // a window opened or closed meanwhile: the next tick looks again
+			}
 			lock (dialogs)
 			{
-				foreach (Form box in Application.OpenForms.Cast<Form>().ToList())
+				foreach (Form box in open)
 					if (dialogText.DeclaringType.IsInstanceOfType(box) && box.IsHandleCreated && answered.Add(box))
 					{
 						dialogs.Add(box.Text + ": " + dialogText.GetValue(box));
