@@ -32,6 +32,12 @@ namespace DormeVan.WinIntroduce.Tests
 				File.WriteAllText(Temp(name), content);
 		}
 
+		private static void DeleteDownloads()
+		{
+			foreach (string name in Downloads)
+				File.Delete(Temp(name));
+		}
+
 		[Fact]
 		public void OpensWithNoServerAfterTheNetworkErrorAndCloses()
 		{
@@ -81,8 +87,7 @@ namespace DormeVan.WinIntroduce.Tests
 		[Fact]
 		public void DownloadsTheFilesOfTheSystemParametersAndLoadsTheAudio()
 		{
-			foreach (string name in Downloads)
-				File.Delete(Temp(name));
+			DeleteDownloads();
 			frmIntroduceList form = new frmIntroduceList();
 			form.Show();
 			Label progress = Ui.Find<Label>(form, "ULProgress");
@@ -115,8 +120,7 @@ namespace DormeVan.WinIntroduce.Tests
 		[Fact]
 		public void ClosingEndsADownloadInProgress()
 		{
-			foreach (string name in Downloads)
-				File.Delete(Temp(name));
+			DeleteDownloads();
 			frmIntroduceList form = new frmIntroduceList();
 			form.Show();
 			System.Threading.Thread download = (System.Threading.Thread)typeof(frmIntroduceList)
