@@ -147,7 +147,8 @@ class IntroduceServer
 	{
 		using (SqliteDataAdapter adapter = new SqliteDataAdapter(sql, connectionString))
 		{
-			adapter.SelectCommand.Parameters.AddWithValue("@id", id);
+			if (id != null)
+				adapter.SelectCommand.Parameters.AddWithValue("@id", id);
 			DataSet data = new DataSet();
 			adapter.Fill(data, "Introduce");
 			return data;
