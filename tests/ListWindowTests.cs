@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Infragistics.Win.Misc;
 using Infragistics.Win.UltraWinGrid;
@@ -35,7 +36,10 @@ namespace DormeVan.WinIntroduce.Tests
 		private static void DeleteDownloads()
 		{
 			foreach (string name in Downloads)
+			{
 				File.Delete(Temp(name));
+				File.Delete(Temp(name + ".tmp"));
+			}
 		}
 
 		[Fact]
@@ -123,8 +127,12 @@ namespace DormeVan.WinIntroduce.Tests
 			DeleteDownloads();
 			frmIntroduceList form = new frmIntroduceList();
 			form.Show();
-			System.Threading.Thread download = (System.Threading.Thread)typeof(frmIntroduceList)
+			Thread download = (Thread)typeof(frmIntroduceList)
 				.GetField("thrDownload", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+
+			// Unpumped, the audio's download stops at its first progress report, with its streams open.
+			Assert.True(SpinWait.SpinUntil(() => File.Exists(Temp("introduce.wav.tmp")), 5000));
+			Thread.Sleep(300);
 
 			Ui.Find<UltraButton>(form, "UBClose").PerformClick();
 
