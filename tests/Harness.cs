@@ -51,6 +51,7 @@ namespace DormeVan.WinIntroduce.Tests
 		public void Dispose()
 		{
 			Stop();
+			Directory.Delete(Folder, true);
 		}
 	}
 
