@@ -99,6 +99,20 @@ namespace DormeVan.WinIntroduce.Tests
 			return (T)parent.Controls.Find(name, true).Single();
 		}
 
+		/// <summary>The window's download thread, null where none was started.</summary>
+		public static Thread Download(Form form)
+		{
+			return (Thread)form.GetType().GetField("thrDownload", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+		}
+
+		/// <summary>Waits for the window's download thread, which works the window's controls itself, before the window closes.</summary>
+		public static void Close(Form form)
+		{
+			Thread download = Download(form);
+			Assert.True(download == null || download.Join(20000), "download still running");
+			form.Close();
+		}
+
 		private static void Answer(object state)
 		{
 			List<Form> open;

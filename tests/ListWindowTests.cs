@@ -105,7 +105,7 @@ namespace DormeVan.WinIntroduce.Tests
 			Assert.True(Ui.Find<UltraButton>(form, "UBIntroduce").Enabled && Ui.Find<UltraButton>(form, "UBDemo").Enabled);
 			foreach (string name in Downloads)
 				Assert.Equal("placeholder: " + name + "\n", File.ReadAllText(Temp(name)));
-			form.Close();
+			Ui.Close(form);
 		}
 
 		[Fact]
@@ -127,8 +127,7 @@ namespace DormeVan.WinIntroduce.Tests
 			DeleteDownloads();
 			frmIntroduceList form = new frmIntroduceList();
 			form.Show();
-			Thread download = (Thread)typeof(frmIntroduceList)
-				.GetField("thrDownload", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form);
+			Thread download = Ui.Download(form);
 
 			// Unpumped, the audio's download stops at its first progress report, with its streams open.
 			Assert.True(SpinWait.SpinUntil(() => File.Exists(Temp("introduce.wav.tmp")), 5000));

@@ -28,7 +28,7 @@ namespace DormeVan.WinIntroduce.Tests
 		public void Dispose()
 		{
 			foreach (Form form in Application.OpenForms.OfType<frmIntroduceMPlayer>().ToList())
-				form.Close();
+				Ui.Close(form);
 			list.Close();
 		}
 
