@@ -22,6 +22,7 @@ namespace DormeVan.WinIntroduce.Tests
 
 		public Server()
 		{
+			Ui.OpenDisplay();
 			// Under Mono the first web-service proxy puts System.Web's configuration in place, which in
 			// the test host (it has no entry assembly) finds no appSettings; the program has one.
 			FieldInfo system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
@@ -71,6 +72,26 @@ namespace DormeVan.WinIntroduce.Tests
 		private static readonly FieldInfo dialogText = typeof(MessageBox).Assembly
 			.GetType("System.Windows.Forms.MessageBox+MessageBoxForm").GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
 		private static readonly System.Threading.Timer watcher = new System.Threading.Timer(Answer, null, 100, 100);
+
+		/// <summary>
+		/// Connects Windows Forms to the display before any test, trying again for a while. Under Mono a
+		/// first connection made just after a test stopped the server now and then failed, and the
+		/// failure, kept by a type initializer, failed every window of the run.
+		/// </summary>
+		public static void OpenDisplay()
+		{
+			MethodInfo connect = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetMethod("GetInstance");
+			for (int attempt = 1; ; attempt++)
+				try
+				{
+					connect.Invoke(null, null);
+					return;
+				}
+				catch (TargetInvocationException) when (attempt < 20)
+				{
+					Thread.Sleep(250);
+				}
+		}
 
 		/// <summary>The dialogs answered since the last call, as "caption: text".</summary>
 		public static List<string> Dialogs()
