@@ -247,6 +247,7 @@ namespace DormeVan.WinIntroduce
             appearance7.ImageHAlign = Infragistics.Win.HAlign.Left;
             appearance7.ImageVAlign = Infragistics.Win.VAlign.Middle;
             this.UBIntroduce.Appearance = appearance7;
+            this.UBIntroduce.Enabled = false;
             this.UBIntroduce.Font = new System.Drawing.Font("Microsoft Sans Serif", 8F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
             this.UBIntroduce.Location = new System.Drawing.Point(664, 104);
             this.UBIntroduce.Name = "UBIntroduce";
@@ -450,10 +451,11 @@ namespace DormeVan.WinIntroduce
 					{	   
 						webClient.DownloadFile(introduceDocUri, introduceDocLocalPath + ".tmp");				
 						Directory.Move(introduceDocLocalPath + ".tmp", introduceDocLocalPath);
-					}
-					finally
-					{
 						this.IsDownloadCompleteDoc = true;
+					}
+					catch (Exception ex)
+					{
+						if (!(ex is ThreadAbortException)) this.BeginInvoke(new MethodInvoker(delegate { Helper.MsgInformation(ex.Message); }));
 					}
 				}
 			}
@@ -472,10 +474,11 @@ namespace DormeVan.WinIntroduce
 					{	   
 						webClient.DownloadFile(introduceDemoUri, introduceDemoLocalPath + ".tmp");				
 						Directory.Move(introduceDemoLocalPath + ".tmp", introduceDemoLocalPath);
-					}
-					finally
-					{
 						this.IsDownloadCompleteDemo = true;
+					}
+					catch (Exception ex)
+					{
+						if (!(ex is ThreadAbortException)) this.BeginInvoke(new MethodInvoker(delegate { Helper.MsgInformation(ex.Message); }));
 					}
 				}
 			}
@@ -521,12 +524,16 @@ namespace DormeVan.WinIntroduce
 						} 
 						bComplete = true;
 					}
+					catch (Exception ex)
+					{
+						if (!(ex is ThreadAbortException)) this.BeginInvoke(new MethodInvoker(delegate { Helper.MsgInformation(ex.Message); }));
+					}
 					finally
 					{
 						//关闭连接和流
-						strResponse.Close ();
-						strLocal.Close ();
-						webResponse.Close();
+						if (strResponse != null) strResponse.Close ();
+						if (strLocal != null) strLocal.Close ();
+						if (webResponse != null) webResponse.Close();
 					}
 
 					if (bComplete)

@@ -280,14 +280,18 @@ namespace DormeVan.WinIntroduce
                     //运行到这里，说明下载成功了
                     downloadSucceed = true;
                 }
+                catch (Exception ex)
+                {
+                    // The error is shown on the UI thread. Closing the form aborts this thread: that is
+                    // no error to show.
+                    if (!(ex is ThreadAbortException)) this.BeginInvoke(new MethodInvoker(delegate { Helper.MsgInformation(ex.Message); }));
+                }
                 finally
                 {
-                    // If opening a stream threw earlier, these fields are still null. Closing them
-                    // then throws a NullReferenceException from the finally block, which hides the
-                    // original error.
-                    this.strResponse.Close();
-                    this.strLocal.Close();
-                    this.webResponse.Close();
+                    // If opening a stream threw earlier, these fields are still null.
+                    if (this.strResponse != null) this.strResponse.Close();
+                    if (this.strLocal != null) this.strLocal.Close();
+                    if (this.webResponse != null) this.webResponse.Close();
                 }
                 if (downloadSucceed)
                 {

@@ -109,6 +109,30 @@ namespace DormeVan.WinIntroduce.Tests
 		}
 
 		[Fact]
+		public void ADocumentMissingOnTheServerShowsTheErrorAndLeavesItsButtonDisabled()
+		{
+			DeleteDownloads();
+			string served = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "files", "introduce.doc");
+			File.Move(served, served + ".away");
+			try
+			{
+				frmIntroduceList form = new frmIntroduceList();
+				form.Show();
+				Ui.Until(() => Ui.Find<AxMediaPlayer.AxMediaPlayer>(form, "MPlayer").FileName == Temp("introduce.wav"));
+
+				Assert.Equal(new[] { "提示: The remote server returned an error: (404) Not Found." }, Ui.Dialogs());
+				Assert.False(Ui.Find<UltraButton>(form, "UBIntroduce").Enabled);
+				Assert.True(Ui.Find<UltraButton>(form, "UBDemo").Enabled);
+				Assert.False(File.Exists(Temp("introduce.doc")));
+				Ui.Close(form);
+			}
+			finally
+			{
+				File.Move(served + ".away", served);
+			}
+		}
+
+		[Fact]
 		public void UsesTheFilesAlreadyDownloaded()
 		{
 			WriteDownloads("cached");
@@ -137,6 +161,8 @@ namespace DormeVan.WinIntroduce.Tests
 
 			Assert.True(form.IsDisposed);
 			Assert.True(download.Join(5000));
+			Application.DoEvents();
+			Assert.Empty(Ui.Dialogs());
 			Assert.False(File.Exists(Temp("introduce.wav")));
 		}
 

@@ -73,6 +73,19 @@ namespace DormeVan.WinIntroduce.Tests
 		}
 
 		[Fact]
+		public void AVideoMissingOnTheServerShowsTheError()
+		{
+			frmIntroduceMPlayer form = new frmIntroduceMPlayer();
+			form.parm1 = Server.Url + "files/missing.wmv";
+			form.Show();
+
+			Assert.True(Ui.Download(form).Join(5000));
+			Application.DoEvents();
+			Assert.Equal(new[] { "提示: The remote server returned an error: (404) Not Found." }, Ui.Dialogs());
+			Assert.Equal("", Ui.Find<AxMediaPlayer.AxMediaPlayer>(form, "MPlayer").FileName);
+		}
+
+		[Fact]
 		public void PlaysAVideoAlreadyDownloadedWithoutADownload()
 		{
 			File.WriteAllText(Temp("orders.wmv"), "cached");
