@@ -408,8 +408,7 @@ namespace DormeVan.WinIntroduce
 			set
 			{
 				this.isDownloadCompleteWave = value;
-				this.ULProgress.Text = "音频文件就绪";
-				this.MPlayer.FileName = introduceWaveLocalPath;
+				this.Invoke(new MethodInvoker(delegate { this.ULProgress.Text = "音频文件就绪"; this.MPlayer.FileName = introduceWaveLocalPath; }));
 			}
 		}
 
@@ -422,7 +421,7 @@ namespace DormeVan.WinIntroduce
 			set
 			{
 				this.isDownloadCompleteDoc = value;
-				this.UBIntroduce.Enabled = true;
+				this.Invoke(new MethodInvoker(delegate { this.UBIntroduce.Enabled = true; }));
 			} 
 		}
 
@@ -435,7 +434,7 @@ namespace DormeVan.WinIntroduce
 			set
 			{
 				this.isDownloadCompleteDemo = value;
-				this.UBDemo.Enabled = true;
+				this.Invoke(new MethodInvoker(delegate { this.UBDemo.Enabled = true; }));
 			} 
 		}
 

@@ -208,13 +208,16 @@ namespace DormeVan.WinIntroduce
         {
             get { return this.isDownloadComplete; }
             // Any assignment, even false, hides the progress panel and starts playback. Download
-            // sets it from the worker thread, so StartPlay and the panel change do not run on the
+            // sets it from the worker thread, so the panel change and StartPlay are handed to the
             // UI thread.
             set
             {
                 this.isDownloadComplete = value;
-                this.PNLProgress.Visible = false;
-                this.StartPlay();
+                this.Invoke(new MethodInvoker(delegate
+                {
+                    this.PNLProgress.Visible = false;
+                    this.StartPlay();
+                }));
             }
         }
         #endregion

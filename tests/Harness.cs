@@ -23,6 +23,8 @@ namespace DormeVan.WinIntroduce.Tests
 		public Server()
 		{
 			Ui.OpenDisplay();
+			// As on Windows under a debugger: a control worked from a thread other than its own throws.
+			Control.CheckForIllegalCrossThreadCalls = true;
 			// Under Mono the first web-service proxy puts System.Web's configuration in place, which in
 			// the test host (it has no entry assembly) finds no appSettings; the program has one.
 			FieldInfo system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);

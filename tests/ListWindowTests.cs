@@ -153,8 +153,8 @@ namespace DormeVan.WinIntroduce.Tests
 			form.Show();
 			Thread download = Ui.Download(form);
 
-			// Unpumped, the audio's download stops at its first progress report, with its streams open.
-			Assert.True(SpinWait.SpinUntil(() => File.Exists(Temp("introduce.wav.tmp")), 5000));
+			// Unpumped, the download stops where it first hands a result to the window, after the document.
+			Assert.True(SpinWait.SpinUntil(() => File.Exists(Temp("introduce.doc")), 5000));
 			Thread.Sleep(300);
 
 			Ui.Find<UltraButton>(form, "UBClose").PerformClick();
