@@ -236,10 +236,9 @@ namespace DormeVan.WinIntroduce
         //更新进度
         private void UpdateProgress(long BytesRead, long TotalBytes)
         {
-            // If the server sends no length, ContentLength is -1 and this gives a negative
-            // percent, which the progress bar rejects. For example, 2,560,000 of 5,120,000 bytes
-            // gives 50.
-            PercentProgress = Convert.ToInt32((BytesRead * 100) / TotalBytes);
+            // If the server sends no length, ContentLength is -1 and the percent stays 0. For
+            // example, 2,560,000 of 5,120,000 bytes gives 50.
+            PercentProgress = TotalBytes > 0 ? Convert.ToInt32((BytesRead * 100) / TotalBytes) : 0;
             this.PBMain.Value = PercentProgress;
             // The sizes are shown in whole kilobytes. The "N" format adds thousands separators and
             // ".00", and Replace strips the decimals, so 2,500 KB shows as "2,500K".

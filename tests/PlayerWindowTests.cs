@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using AxMediaPlayer;
 using Infragistics.Win.Misc;
@@ -15,6 +18,8 @@ namespace DormeVan.WinIntroduce.Tests
 	{
 		private const string Ready = "提示: 下载完毕，即将进入全屏播放，按 Esc 键退出全屏。";
 		private readonly frmIntroduceList list;
+		private HttpListener streaming;
+		private readonly ManualResetEvent gate = new ManualResetEvent(false);
 
 		public PlayerWindowTests(Server server)
 		{
@@ -30,6 +35,9 @@ namespace DormeVan.WinIntroduce.Tests
 			foreach (Form form in Application.OpenForms.OfType<frmIntroduceMPlayer>().ToList())
 				Ui.Close(form);
 			list.Close();
+			gate.Set();
+			if (streaming != null)
+				streaming.Abort();
 		}
 
 		/// <summary>Selects the row as a click on it would, presses 播放视频资料, and gives the window it opened.</summary>
@@ -44,6 +52,43 @@ namespace DormeVan.WinIntroduce.Tests
 		private static string Temp(string name)
 		{
 			return Path.Combine(Path.GetTempPath(), name);
+		}
+
+		/// <summary>
+		/// Opens the window on a video that a server streams in two chunks with no length, as 播放视频资料 does;
+		/// the second chunk waits for the gate.
+		/// </summary>
+		private frmIntroduceMPlayer PlayStreamed()
+		{
+			HttpListener listener = streaming = new HttpListener();
+			listener.Prefixes.Add("http://127.0.0.1:8733/");
+			listener.Start();
+			new Thread(delegate ()
+			{
+				while (listener.IsListening)
+					try
+					{
+						HttpListenerResponse response = listener.GetContext().Response;
+						response.SendChunked = true;
+						response.OutputStream.Write(Encoding.ASCII.GetBytes("part 1, "), 0, 8);
+						response.OutputStream.Flush();
+						ThreadPool.QueueUserWorkItem(delegate
+						{
+							gate.WaitOne();
+							response.OutputStream.Write(Encoding.ASCII.GetBytes("part 2"), 0, 6);
+							response.Close();
+						});
+					}
+					catch (System.Exception)
+					{
+						// stopped
+					}
+			}) { IsBackground = true }.Start();
+			File.Delete(Temp("streamed.wmv"));
+			frmIntroduceMPlayer form = new frmIntroduceMPlayer();
+			form.parm1 = "http://127.0.0.1:8733/streamed.wmv";
+			form.Show();
+			return form;
 		}
 
 		[Fact]
@@ -69,6 +114,18 @@ namespace DormeVan.WinIntroduce.Tests
 			Assert.Equal(Temp("overview.wmv"), player.FileName);
 			Assert.Equal("placeholder: overview.wmv\n", File.ReadAllText(Temp("overview.wmv")));
 			Assert.False(File.Exists(Temp("overview.wmv.tmp")));
+			Assert.Equal(new[] { Ready }, Ui.Dialogs());
+		}
+
+		[Fact]
+		public void DownloadsAVideoOfUnknownLength()
+		{
+			gate.Set();
+			frmIntroduceMPlayer form = PlayStreamed();
+
+			Ui.Until(() => Ui.Find<AxMediaPlayer.AxMediaPlayer>(form, "MPlayer").FileName == Temp("streamed.wmv"));
+
+			Assert.Equal("part 1, part 2", File.ReadAllText(Temp("streamed.wmv")));
 			Assert.Equal(new[] { Ready }, Ui.Dialogs());
 		}
 
