@@ -601,12 +601,12 @@ namespace DormeVan.WinIntroduce
 		private void frmIntroduceList_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
 			this.MPlayer.Dispose();
+			//中断线程，再关闭它的连接和流
+			if (thrDownload != null) thrDownload.Abort();
 			if (webResponse != null) webResponse.Close();
 			if (strResponse != null) strResponse.Close();
 			if (strLocal != null) strLocal.Close();
 
-			//中断线程
-			if (thrDownload != null) thrDownload.Abort();
 			base.Dispose();
 		}
 

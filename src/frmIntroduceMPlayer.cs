@@ -331,8 +331,12 @@ namespace DormeVan.WinIntroduce
         private void frmIntroduceMPlayer_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             // The player is disposed first so full-screen playback stops before the streams close.
-            // Aborting the thread can raise ThreadAbortException inside Download's finally block.
+            // The thread is aborted before its streams close, so that it does not fail on them.
             this.MPlayer.Dispose();
+            if (this.thrDownload != null)
+            {
+                this.thrDownload.Abort();
+            }
             if (this.webResponse != null)
             {
                 this.webResponse.Close();
@@ -344,10 +348,6 @@ namespace DormeVan.WinIntroduce
             if (this.strLocal != null)
             {
                 this.strLocal.Close();
-            }
-            if (this.thrDownload != null)
-            {
-                this.thrDownload.Abort();
             }
             this.Dispose();
         }

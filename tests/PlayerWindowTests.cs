@@ -130,6 +130,22 @@ namespace DormeVan.WinIntroduce.Tests
 		}
 
 		[Fact]
+		public void ClosingDuringTheDownloadEndsIt()
+		{
+			frmIntroduceMPlayer form = PlayStreamed();
+			Label progress = Ui.Find<Label>(form, "ULProgress");
+			Ui.Until(() => progress.Text.StartsWith("下载 0K"));
+
+			form.Close();
+			gate.Set();
+
+			Assert.True(Ui.Download(form).Join(5000));
+			Application.DoEvents();
+			Assert.Empty(Ui.Dialogs());
+			Assert.False(File.Exists(Temp("streamed.wmv")));
+		}
+
+		[Fact]
 		public void AVideoMissingOnTheServerShowsTheError()
 		{
 			frmIntroduceMPlayer form = new frmIntroduceMPlayer();
