@@ -142,7 +142,7 @@ namespace DormeVan.WinIntroduce
             string strEbsURI = ConfigurationManager.AppSettings[DormeVan.WinMain.frmMain.c_ServiceUriKey];
             if (strEbsURI != null)
             {
-                service.Url = (string)strEbsURI;
+                service.Url = strEbsURI;
             }
             else
             {
@@ -165,7 +165,7 @@ namespace DormeVan.WinIntroduce
             string strEbsURI = ConfigurationManager.AppSettings[DormeVan.WinMain.frmMain.c_ServiceUriKey];
             if (strEbsURI != null)
             {
-                service.Url = (string)strEbsURI;
+                service.Url = strEbsURI;
             }
             else
             {
@@ -195,7 +195,7 @@ namespace DormeVan.WinIntroduce
             {
                 service.Url = "http://localhost/iCargo_WebService/Service.asmx";
             }
-            service.Credentials = (NetworkCredential)CredentialCache.DefaultCredentials;
+            service.Credentials = CredentialCache.DefaultCredentials;
         }
 
         #region IntroduceWS +3
