@@ -198,7 +198,7 @@ namespace DormeVan.WinIntroduce
             service.Credentials = CredentialCache.DefaultCredentials;
         }
 
-        #region IntroduceWS +3
+        #region IntroduceWS
         /// <summary>
         /// Returns null whenever any call fails. The dialog has already been shown, so callers must
         /// check for null rather than catch.
