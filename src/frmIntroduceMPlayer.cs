@@ -37,8 +37,8 @@ namespace DormeVan.WinIntroduce
         /// </summary>
         private static int PercentProgress;
         private bool isDownloadComplete = false;
-        private System.String url = "";
-        private System.String localPath = "";
+        private string url = "";
+        private string localPath = "";
 
         public frmIntroduceMPlayer()
 		{
