@@ -551,7 +551,7 @@ namespace DormeVan.WinIntroduce
 		private void UpdateProgress(long BytesRead, long TotalBytes)
 		{
 			PercentProgress = TotalBytes > 0 ? Convert.ToInt32 (BytesRead * 100 / TotalBytes) : 0;
-			this.ULProgress.Text = "音频文件下载中： " + ((int)(BytesRead/1024)).ToString("N").Replace(".00","") + "K / " + ((int)(TotalBytes/1024)).ToString("N").Replace(".00","") +"K (" + PercentProgress + "%)"; 
+			this.ULProgress.Text = "音频文件下载中： " + (BytesRead/1024).ToString("N").Replace(".00","") + "K / " + (TotalBytes/1024).ToString("N").Replace(".00","") +"K (" + PercentProgress + "%)"; 
 		}
 
 		private delegate void UpdateProgessCallback(long BytesRead, long TotalBytes);

@@ -242,7 +242,7 @@ namespace DormeVan.WinIntroduce
             this.PBMain.Value = PercentProgress;
             // The sizes are shown in whole kilobytes. The "N" format adds thousands separators and
             // ".00", and Replace strips the decimals, so 2,500 KB shows as "2,500K".
-            this.ULProgress.Text = "下载 " + ((int)(BytesRead / 1024)).ToString("N").Replace(".00", "") + "K / " + ((int)(TotalBytes / 1024)).ToString("N").Replace(".00", "") + "K (" + PercentProgress + "%)";
+            this.ULProgress.Text = "下载 " + (BytesRead / 1024).ToString("N").Replace(".00", "") + "K / " + (TotalBytes / 1024).ToString("N").Replace(".00", "") + "K (" + PercentProgress + "%)";
         }
         #endregion
         #region Download
