@@ -518,7 +518,7 @@ namespace DormeVan.WinIntroduce
 						{
 							//写下载文件
 							strLocal.Write (buffer, 0,BytesRead);
-							UpdateProgessCallback Updater = new UpdateProgessCallback(UpdateProgress);
+							UpdateProgressCallback Updater = new UpdateProgressCallback(UpdateProgress);
 							Invoke(Updater, new object[]{strLocal.Length, totalBytes});
 						} 
 						bComplete = true;
@@ -554,7 +554,7 @@ namespace DormeVan.WinIntroduce
 			this.ULProgress.Text = "音频文件下载中： " + (BytesRead/1024).ToString("N").Replace(".00","") + "K / " + (TotalBytes/1024).ToString("N").Replace(".00","") +"K (" + PercentProgress + "%)"; 
 		}
 
-		private delegate void UpdateProgessCallback(long BytesRead, long TotalBytes);
+		private delegate void UpdateProgressCallback(long BytesRead, long TotalBytes);
 
 		private void LoadUGList()
 		{

@@ -232,7 +232,7 @@ namespace DormeVan.WinIntroduce
         #endregion
         #region UpdateProgress
         //用于委派的更新进度
-        private delegate void UpdateProgessCallback(long BytesRead, long TotalBytes);
+        private delegate void UpdateProgressCallback(long BytesRead, long TotalBytes);
         //更新进度
         private void UpdateProgress(long BytesRead, long TotalBytes)
         {
@@ -273,7 +273,7 @@ namespace DormeVan.WinIntroduce
                     {
                         this.strLocal.Write(downBuffer, 0, BlockSize);
                         //委派 UpdateProgress
-                        UpdateProgessCallback upc = new UpdateProgessCallback(this.UpdateProgress);
+                        UpdateProgressCallback upc = new UpdateProgressCallback(this.UpdateProgress);
                         // Invoke marshals onto the UI thread and blocks until it returns.
                         // strLocal.Length is the total bytes written so far, not the size of this
                         // block.
